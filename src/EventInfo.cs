@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class EventInfo
+{
+    public EventListener caller;
+    public EventData userData;
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class SystemLocaleWrapper : MonoBehaviour
+{
+    public static string GetPreferredLocale()
+    {
+        if (Application.isEditor)
+        {
+            return "de";
+        }
+
+        using (var unityplayerClass = new AndroidJavaClass("java.util.Locale"))
+        {
+            using (AndroidJavaObject preferredLocale = unityplayerClass.CallStatic<AndroidJavaObject>("getDefault"))
+            {
+                return preferredLocale.Call<string>("toString");
+            }
+        }
+    }
+
+
+}
