@@ -1,0 +1,7 @@
+/** how urgently a FocusObject asks for the focus */
+public enum FocusPriority
+{
+    low,
+    normal,
+    high,
+}
