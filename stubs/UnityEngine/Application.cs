@@ -42,8 +42,6 @@ namespace UnityEngine
                 logMessageReceived(text, string.Empty, _type);
             }
         }
-
-        internal static void ClearLogHandlers() { logMessageReceived = null; }
     }
 
     public static class Debug

@@ -92,7 +92,6 @@ namespace UnityEngine
             controls.Clear();
             pressed = released = wentDown = false;
             GUI.Reset();
-            Application.ClearLogHandlers();
         }
 
         static IEnumerable<MonoBehaviour> Behaviours()
