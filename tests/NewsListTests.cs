@@ -14,7 +14,7 @@ public class NewsListTests
         Assert.NotNull(NewsSystem.entries[0].banner.texture.texture);
 
         game = TestGame.Start(_newsUrl: TestGame.ServeList(null), _data: game.data);
-        game.Step(6);
+        game.Step(10);
         Assert.Contains("NewsSystem: UpdateData (saved)", TestGame.log);
         Assert.Equal(new[] { "com.example.farm", "com.example.puzzle", "com.example.racer" }, TestGame.Appids());
         Assert.Equal("market://details?id=com.example.racer2", NewsSystem.entries[2].link);
@@ -23,7 +23,7 @@ public class NewsListTests
         NewsSystem.OnNewsShown();
 
         game = TestGame.Start(_data: game.data);
-        game.Step(6);
+        game.Step(10);
         Assert.Equal(new[] { "com.example.farm", "com.example.puzzle", "com.example.racer" }, TestGame.Appids());
         Assert.Equal(0, NewsSystem.numNewNews);
         Assert.Equal(BannerSource.saved, NewsSystem.entries[0].banner.texture.source);

@@ -44,6 +44,7 @@ namespace UnityEngine
         {
             Time.deltaTime = _deltaTime;
             controls.Clear();
+            Coroutine[] running = coroutines.ToArray();
             foreach (MonoBehaviour behaviour in Behaviours())
             {
                 if (behaviour.enabled && !behaviour.started)
@@ -53,7 +54,8 @@ namespace UnityEngine
                 }
             }
             Send("Update");
-            foreach (Coroutine coroutine in coroutines.ToArray())
+            // a coroutine started in this frame goes on in the next
+            foreach (Coroutine coroutine in running)
             {
                 coroutine.Step();
             }
