@@ -99,13 +99,11 @@ namespace UnityEngine
         {
             AndroidJavaObject target = (AndroidJavaObject)AndroidJavaObject.handles[(int)_object];
             object[] args = _args.Select(a => AndroidJavaObject.handles[(int)a.l]).ToArray();
-            Dictionary<string, string> map = target.value as Dictionary<string, string>;
-            if (map != null && (string)AndroidJavaObject.handles[(int)_method] == "put")
+            if ((string)AndroidJavaObject.handles[(int)_method] == "put")
             {
-                map[args[0].ToString()] = args[1].ToString();
-                return IntPtr.Zero;
+                ((Dictionary<string, string>)target.value)[args[0].ToString()] = args[1].ToString();
             }
-            return target.Call<IntPtr>((string)AndroidJavaObject.handles[(int)_method], args);
+            return IntPtr.Zero;
         }
     }
 }
