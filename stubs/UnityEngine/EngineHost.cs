@@ -17,7 +17,6 @@ namespace UnityEngine
 
         /// <summary>The pointer in screen pixels, origin top-left, as GUI rects are given.</summary>
         public static Vector2 pointer;
-        public static bool pressed { get; private set; }
         internal static bool released, wentDown;
 
         /// <summary>Adds a component as a scene loads it: inspector values first, then Awake and OnEnable.</summary>
@@ -75,16 +74,12 @@ namespace UnityEngine
         public static void Press(float _x, float _y)
         {
             pointer = new Vector2(_x, _y);
-            pressed = wentDown = true;
+            wentDown = true;
         }
 
         public static void Move(float _x, float _y) { pointer = new Vector2(_x, _y); }
 
-        public static void Release()
-        {
-            pressed = false;
-            released = true;
-        }
+        public static void Release() { released = true; }
 
         /// <summary>Empties the scene and the engine's state, as loading a new scene would.</summary>
         public static void Reset()
@@ -92,7 +87,7 @@ namespace UnityEngine
             objects.Clear();
             coroutines.Clear();
             controls.Clear();
-            pressed = released = wentDown = false;
+            released = wentDown = false;
             GUI.Reset();
         }
 
