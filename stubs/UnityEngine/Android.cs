@@ -15,6 +15,7 @@ namespace UnityEngine
 
         internal readonly string className;
         internal readonly object value;
+        IntPtr raw;
 
         public AndroidJavaObject(string _className, params object[] _args)
         {
@@ -44,9 +45,17 @@ namespace UnityEngine
 
         public T GetStatic<T>(string _field) { return (T)(object)new AndroidJavaObject(className + "." + _field); }
 
-        public IntPtr GetRawObject() { return Handle(this); }
+        /// <summary>One handle an object, made when first asked for; the class shares it.</summary>
+        public IntPtr GetRawObject()
+        {
+            if (raw == IntPtr.Zero)
+            {
+                raw = Handle(this);
+            }
+            return raw;
+        }
 
-        public IntPtr GetRawClass() { return Handle(this); }
+        public IntPtr GetRawClass() { return GetRawObject(); }
 
         public void Dispose() { }
 

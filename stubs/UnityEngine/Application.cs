@@ -25,13 +25,7 @@ namespace UnityEngine
         public static void OpenURL(string _url) { Debug.Log("Application.OpenURL: " + _url); }
 
         /// <summary>Ends the game: every behaviour gets OnDestroy.</summary>
-        public static void Quit()
-        {
-            foreach (GameObject gameObject in EngineHost.objects.ToArray())
-            {
-                gameObject.SendMessage("OnDestroy", null, SendMessageOptions.DontRequireReceiver);
-            }
-        }
+        public static void Quit() { EngineHost.Broadcast("OnDestroy", null); }
 
         internal static void Log(object _message, LogType _type)
         {
@@ -106,9 +100,8 @@ namespace UnityEngine
             }
             byte[] bytes = File.ReadAllBytes(files[0]);
             string extension = Path.GetExtension(files[0]).ToLowerInvariant();
-            Object asset = (extension == ".png" || extension == ".jpg") ? new Texture2D(bytes, _path) : new TextAsset(bytes);
-            asset.name = Path.GetFileName(_path);
-            return asset;
+            string name = Path.GetFileName(_path);
+            return (extension == ".png" || extension == ".jpg") ? new Texture2D(bytes, name) : new TextAsset(bytes) { name = name };
         }
 
         public static void UnloadUnusedAssets() { }

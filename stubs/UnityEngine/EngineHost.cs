@@ -63,11 +63,14 @@ namespace UnityEngine
             released = wentDown = false;
         }
 
-        public static void Pause(bool _pause)
+        public static void Pause(bool _pause) { Broadcast("OnApplicationPause", _pause); }
+
+        /// <summary>Sends a message to every behaviour of every object, enabled or not.</summary>
+        internal static void Broadcast(string _message, object _value)
         {
             foreach (GameObject gameObject in objects.ToArray())
             {
-                gameObject.SendMessage("OnApplicationPause", _pause, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage(_message, _value, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -36,6 +36,8 @@ namespace UnityEngine
 
         static readonly Stack<Vector2> groups = new Stack<Vector2>();
 
+        static Vector2 offset { get { return groups.Count > 0 ? groups.Peek() : new Vector2(0, 0); } }
+
         public static void Label(Rect _position, string _text, GUIStyle _style) { Record("Label", _position, _text); }
 
         public static bool Button(Rect _position, string _text, GUIStyle _style)
@@ -52,7 +54,6 @@ namespace UnityEngine
         public static void BeginGroup(Rect _position, string _text, GUIStyle _style)
         {
             Record("Group", _position, _text);
-            Vector2 offset = groups.Count > 0 ? groups.Peek() : new Vector2(0, 0);
             groups.Push(new Vector2(offset.x + _position.x, offset.y + _position.y));
         }
 
@@ -60,7 +61,6 @@ namespace UnityEngine
 
         static Rect Record(string _kind, Rect _position, string _text)
         {
-            Vector2 offset = groups.Count > 0 ? groups.Peek() : new Vector2(0, 0);
             Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(offset.x + _position.x, offset.y + _position.y, 0));
             Vector3 size = matrix.MultiplyPoint3x4(new Vector3(_position.width, _position.height, 0));
             Rect rect = new Rect(topLeft.x, topLeft.y, size.x, size.y);
