@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using News;
 using Xunit;
 
@@ -61,6 +62,16 @@ public class NewsListTests
         Assert.Equal("de", racer.langid);
         Assert.Equal("market://details?id=com.example.racer&hl=de", racer.link);
         Assert.Equal("racer_de.png", racer.banner.picName);
+
+        game.Step(2);
+        NewsSystem.OnNewsShown();
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        NewsSystem.instance.newsUrl = TestGame.ServeList(null);
+        NewsSystem.Refresh();
+        game.Step(10);
+        Assert.Equal(1, NewsSystem.numNewNews);
+        Assert.False(racer.IsNew());
+        Assert.Equal("market://details?id=com.example.racer2&hl=de", racer.link);
     }
 
     [Fact]

@@ -618,11 +618,11 @@ public class NewsSystem : MonoBehaviour
 
                 if (splits[0].CompareTo (systemLangid) == 0)
                 {
-                    foreach (NewsEntry entryOld in entries)
+                    foreach (NewsEntry entryOld in entriesNew)
                     {
                         if (splits[1].CompareTo (entryOld.appid) == 0)
                         {
-                            entries.Remove (entryOld);
+                            entriesNew.Remove (entryOld);
                             break;
                         }
                     }
