@@ -658,7 +658,7 @@ public class NewsSystem : MonoBehaviour
                 continue;
 
             parts2 = entry.Split ('|');
-            if (parts2.Length < 5)
+            if (parts2.Length < 6)
             {
                 continue;
             }
