@@ -175,13 +175,13 @@ public class ParentalPopup : MonoBehaviour
                                    stylePopupClose.fixedHeight
                                    );
 
-        rectPopupCounter = new Rect ((rectPopup.width - stylePopupCounter.fixedWidth) * 0.5f - stylePopupClose.margin.right,
+        rectPopupCounter = new Rect ((rectPopup.width - stylePopupCounter.fixedWidth) * 0.5f - stylePopupCounter.margin.right,
                                     stylePopupCounter.margin.top,
                                     stylePopupCounter.fixedWidth,
                                     stylePopupCounter.fixedHeight
                                     );
 
-        rectPopupOk = new Rect ((rectPopup.width - stylePopupOk.fixedWidth) * 0.5f - stylePopupClose.margin.right,
+        rectPopupOk = new Rect ((rectPopup.width - stylePopupOk.fixedWidth) * 0.5f - stylePopupOk.margin.right,
                                     stylePopupOk.margin.top,
                                     stylePopupOk.fixedWidth,
                                     stylePopupOk.fixedHeight
