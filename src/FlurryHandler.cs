@@ -126,6 +126,7 @@ public class FlurryHandler : MonoBehaviour
                 instance.cls_FlurryAgent.CallStatic ("onEndSession", obj_Activity);
             }
         }
+        cls_FlurryAgent.Dispose ();
     }
 
     /// <summary>
