@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using News;
@@ -53,11 +54,16 @@ public class NewsListTests
         }
     }
 
-    [Fact]
-    public void TheSystemLanguageIsPreferredOverEnglish()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheSystemLanguageIsPreferredOverEnglish(bool _editor)
     {
-        TestGame game = TestGame.Start(_editor: true);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        TestGame game = TestGame.Start(_editor: _editor);
         game.Step(2);
+        CultureInfo.CurrentCulture = culture;
         NewsEntry racer = NewsSystem.entries[1];
         Assert.Equal("de", racer.langid);
         Assert.Equal("market://details?id=com.example.racer&hl=de", racer.link);

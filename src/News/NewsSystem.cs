@@ -112,7 +112,7 @@ public class NewsSystem : MonoBehaviour
             Debug.LogError ("NewsSystem: missing app id!");
         }
 
-        systemLangid = SystemLocaleWrapper.GetPreferredLocale ();
+        systemLangid = SystemLocaleWrapper.GetPreferredLocale ().Split ('_')[0];
 
         if (systemLangid.Contains ("zh"))
            systemLangid = "cn";
