@@ -96,5 +96,10 @@ public class NewsListTests
         Assert.Same(NewsSystem.entries[1], NewsSystem.GetSingleBanner());
         Assert.NotNull(NewsSystem.entries[1].banner.texture.texture);
         Assert.Null(NewsSystem.entries[0].banner.texture.texture);
+
+        game.Step(2);
+        NewsSystem.Activate(false);
+        game.Step(2);
+        Assert.NotNull(NewsSystem.entries[0].banner.texture.texture);
     }
 }

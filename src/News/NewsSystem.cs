@@ -928,7 +928,7 @@ public class NewsSystem : MonoBehaviour
     {
         if (state == State.upToDate)
         {
-            if (updateCounter > instance.refreshInterval)
+            if (updateCounter > instance.refreshInterval && !forceOffline && Application.internetReachability != NetworkReachability.NotReachable)
             {
                 Refresh ();
             }
