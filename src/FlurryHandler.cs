@@ -276,7 +276,12 @@ public class FlurryHandler : MonoBehaviour
                     AndroidJNI.CallObjectMethod (eventParams.GetRawObject (), putParam, AndroidJNIHelper.CreateJNIArgArray (paramPair));
                 }
             }
-            instance.cls_FlurryAgent.CallStatic ("logEvent", eventId, eventParams);
+            if (timed) {
+                instance.cls_FlurryAgent.CallStatic ("logEvent", eventId, eventParams, true);
+            }
+            else {
+                instance.cls_FlurryAgent.CallStatic ("logEvent", eventId, eventParams);
+            }
         }
     }
 }

@@ -44,7 +44,7 @@ public class FlurryTests
         TestGame.log.Clear();
         LogEveryForm();
         Assert.Equal(new[] { "logEvent(A)", "logEvent(B, {level=3})", "logEvent(C, {x=1, y=2})", "logEvent(D, true)",
-            "logEvent(E, {k=v})", "logEvent(F, {z=9})", "endTimedEvent(D)" }, TestGame.Agent());
+            "logEvent(E, {k=v}, true)", "logEvent(F, {z=9}, true)", "endTimedEvent(D)" }, TestGame.Agent());
 
         EngineHost.Reset();
         EngineHost.Add<FlurryHandler>(new GameObject("Flurry"), null);
