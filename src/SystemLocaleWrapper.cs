@@ -9,9 +9,9 @@ public class SystemLocaleWrapper : MonoBehaviour
             return "de";
         }
 
-        using (var unityplayerClass = new AndroidJavaClass("java.util.Locale"))
+        using (var localeClass = new AndroidJavaClass("java.util.Locale"))
         {
-            using (AndroidJavaObject preferredLocale = unityplayerClass.CallStatic<AndroidJavaObject>("getDefault"))
+            using (AndroidJavaObject preferredLocale = localeClass.CallStatic<AndroidJavaObject>("getDefault"))
             {
                 return preferredLocale.Call<string>("toString");
             }
