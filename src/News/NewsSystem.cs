@@ -517,55 +517,55 @@ public class NewsSystem : MonoBehaviour
 
 
         string[] platforms = sections[3].Split ('[');
-        string[] parts2 = null;
+        string[] fields = null;
         foreach (string platform in platforms)
         {
-            parts2 = platform.Split (']');
-            if (parts2.Length < 2)
+            fields = platform.Split (']');
+            if (fields.Length < 2)
             {
                 continue;
             }
 
-            if (mode == Mode.ios && parts2[0].CompareTo ("ios") == 0)
+            if (mode == Mode.ios && fields[0].CompareTo ("ios") == 0)
             {
                 break;
             }
 
-            if (mode == Mode.amazon && parts2[0].CompareTo ("amazon") == 0)
+            if (mode == Mode.amazon && fields[0].CompareTo ("amazon") == 0)
             {
                 break;
             }
 
-            if (mode == Mode.google && parts2[0].CompareTo ("google") == 0)
+            if (mode == Mode.google && fields[0].CompareTo ("google") == 0)
             {
                 break;
             }
 
-            if (mode == Mode.samsung && parts2[0].CompareTo ("samsung") == 0)
+            if (mode == Mode.samsung && fields[0].CompareTo ("samsung") == 0)
             {
                 break;
             }
 
-            if (mode == Mode.windows && parts2[0].CompareTo ("windows") == 0)
+            if (mode == Mode.windows && fields[0].CompareTo ("windows") == 0)
             {
                 break;
             }
 
-            if (mode == Mode.windowsPhone && parts2[0].CompareTo ("windowsPhone") == 0)
+            if (mode == Mode.windowsPhone && fields[0].CompareTo ("windowsPhone") == 0)
             {
                 break;
             }
 
-            parts2 = null;
+            fields = null;
         }
 
         // entries
-        if (parts2 == null || parts2.Length < 2)
+        if (fields == null || fields.Length < 2)
         {
             Debug.Log ("NewsSystem: platform not in news list");
             return false;
         }
-        parts = parts2[1].Split ('\n');
+        parts = fields[1].Split ('\n');
 
 
         // for all
@@ -575,25 +575,25 @@ public class NewsSystem : MonoBehaviour
             if (string.IsNullOrEmpty (entry) || entry [0] == '/')
                 continue;
 
-            parts2 = entry.Split ('|');
-            if (parts2.Length < 4)
+            fields = entry.Split ('|');
+            if (fields.Length < 4)
             {
                 continue;
             }
 
-            if (parts2[1].CompareTo (instance.appid) == 0)
+            if (fields[1].CompareTo (instance.appid) == 0)
             {
                 continue;
             }
 
-            int priority = System.Convert.ToInt32 (parts2[3]);
+            int priority = System.Convert.ToInt32 (fields[3]);
             
-            if (parts2[0].CompareTo ("en") == 0 && priority > 0)
+            if (fields[0].CompareTo ("en") == 0 && priority > 0)
             {
-                NewsEntry newEntry = new NewsEntry ("en", parts2[1], parts2[2], priority);
+                NewsEntry newEntry = new NewsEntry ("en", fields[1], fields[2], priority);
                 if (_source == BannerSource.saved)
                 {
-                    newEntry.isNew = (parts2[4][0] == '0');
+                    newEntry.isNew = (fields[4][0] == '0');
                 }
                 entriesNew.Add (newEntry);
             }
@@ -657,76 +657,76 @@ public class NewsSystem : MonoBehaviour
             if (string.IsNullOrEmpty (entry) || entry [0] == '/')
                 continue;
 
-            parts2 = entry.Split ('|');
-            if (parts2.Length < 6)
+            fields = entry.Split ('|');
+            if (fields.Length < 6)
             {
                 continue;
             }
 
-            if (parts2[2].CompareTo(instance.appid) == 0)
+            if (fields[2].CompareTo(instance.appid) == 0)
             {
                 continue;
             }
 
-            if (parts2[1].CompareTo (systemLangid) != 0 && parts2[1].CompareTo ("en") != 0)
+            if (fields[1].CompareTo (systemLangid) != 0 && fields[1].CompareTo ("en") != 0)
             {
                 continue;
             }
 
-            if (!IsInSaveFolder (parts2[3]))
+            if (!IsInSaveFolder (fields[3]))
             {
-                Debug.LogError ("NewsSystem: invalid banner file name " + parts2[3]);
+                Debug.LogError ("NewsSystem: invalid banner file name " + fields[3]);
                 continue;
             }
 
             BannerSource source = _source;
 
-            if (parts2.Length > 6)
+            if (fields.Length > 6)
             {
-                if (mode == Mode.ios && parts2[5][0] != '1')
+                if (mode == Mode.ios && fields[5][0] != '1')
                 {
                     continue;
                 }
 
-                if (mode == Mode.amazon && parts2[6][0] != '1')
+                if (mode == Mode.amazon && fields[6][0] != '1')
                 {
                     continue;
                 }
 
-                if (mode == Mode.samsung && parts2[7][0] != '1')
+                if (mode == Mode.samsung && fields[7][0] != '1')
                 {
                     continue;
                 }
 
-                if (mode == Mode.google && parts2[8][0] != '1')
+                if (mode == Mode.google && fields[8][0] != '1')
                 {
                     continue;
                 }
 
-                if (mode == Mode.windows && (parts2.Length <= 9 || parts2[9][0] != '1'))
+                if (mode == Mode.windows && (fields.Length <= 9 || fields[9][0] != '1'))
                 {
                     continue;
                 }
 
-                if (mode == Mode.windowsPhone && (parts2.Length <= 10 || parts2[10][0] != '1'))
+                if (mode == Mode.windowsPhone && (fields.Length <= 10 || fields[10][0] != '1'))
                 {
                     continue;
                 }
             }
-            else if (parts2[5][0] == '0')
+            else if (fields[5][0] == '0')
             {
                 source = BannerSource.resource;
             }
-            else if (parts2[5][0] == '1')
+            else if (fields[5][0] == '1')
             {
                 source = BannerSource.saved;
             }
-            else if (parts2[5][0] == '2')
+            else if (fields[5][0] == '2')
             {
                 source = BannerSource.server;
             }
 
-            AddBanner (parts2[1], parts2[2], System.Convert.ToInt32 (parts2[0]), parts2[3], System.Convert.ToInt32 (parts2[4]), source);
+            AddBanner (fields[1], fields[2], System.Convert.ToInt32 (fields[0]), fields[3], System.Convert.ToInt32 (fields[4]), source);
         }
 
         return true;
